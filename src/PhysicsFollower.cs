@@ -40,7 +40,7 @@ public class PhysicsFollower : MonoBehaviour
     public System.Action<float> Thrown; //magnitude thrown as a parameter 
     
 
-    private void Start()
+    private void Awake()
     {
         rb = GetComponent<Rigidbody>();
         // Raised above Unity's default cap of 7 rad/s so fast hand rotation can be tracked.

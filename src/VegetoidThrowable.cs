@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class VegetoidThrowable : MonoBehaviour, IPooledResettable
 {
-    public BoneCube softBodyScript;
+    public VegetoidSoftBody softBodyScript;
     public PhysicsFollower follower;
     public new Rigidbody rigidbody;
 

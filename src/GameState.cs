@@ -1,0 +1,6 @@
+public enum GameState
+{
+    NotStarted,
+    GameLoopGoing,
+    Ended
+}

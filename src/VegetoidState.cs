@@ -1,0 +1,6 @@
+public enum VegetoidState
+{
+    Free,
+    InHand,
+    Thrown
+}
