@@ -34,8 +34,15 @@ public class GameFlowManager : Singleton<GameFlowManager>
     public GameState CurrentGameState
     {
         get => currentGameState;
-        set => currentGameState = value;
+        set
+        {
+            currentGameState = value;
+            OpenGameUI?.SetGameState(value);
+        }
     }
+
+    // The in-game display, when UIManager has one open, follows the round.
+    private GameUI OpenGameUI => UIManager.Instance != null ? UIManager.Instance.GetPanel<GameUI>() : null;
 
     public float GetTotalGenocideProgress()
     {
@@ -83,6 +90,7 @@ public class GameFlowManager : Singleton<GameFlowManager>
         if (CurrentGameState == GameState.GameLoopGoing && HasRoundTime)
         {
             timeDoneInRound += Time.deltaTime;
+            OpenGameUI?.UpdateRoundClock(timeDoneInRound, RoundTime);
             if (timeDoneInRound >= RoundTime)
             {
                 Debug.Log("ended game round via timer!");
@@ -100,6 +108,7 @@ public class GameFlowManager : Singleton<GameFlowManager>
         // vegetoids.
         this.trackers = new List<VegetoidTypeTracker>();
         CreateAllVegetoids();
+        OpenGameUI?.UpdateTotalGenocideState(GetTotalGenocideProgress());
         onGameStart.Invoke();
     }
 
@@ -145,6 +154,7 @@ public class GameFlowManager : Singleton<GameFlowManager>
         if (CurrentGameState == GameState.GameLoopGoing)
         {
             Debug.Log($"genocide progress: {Mathf.Round(GetTotalGenocideProgress() * 100)} %");
+            OpenGameUI?.UpdateTotalGenocideState(GetTotalGenocideProgress());
         }
     }
 
