@@ -117,6 +117,14 @@ namespace Game.Tests
             Engine.Run(0.5f);
             Assert.True(Input.IsCrouchInputPressed && Player.IsCrouched);
             Assert.False(Input.IsSprintInputPressed);
+            Press("Crouch");
+            Engine.Step(Frame);
+            Assert.False(Input.IsCrouchInputPressed);
+            Release("Crouch");
+            Engine.Step(Frame);
+            Press("Crouch");
+            Engine.Run(0.5f);
+            Assert.True(Player.IsCrouched);
 
             scene.Actions["Move"].Set(new Vector2(0, 1));
             Press("Sprint");

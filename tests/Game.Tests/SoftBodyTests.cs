@@ -16,6 +16,7 @@ namespace Game.Tests
         public void CreateSoftbodyJoinsTheEightBonesWithSixteenSpringsInOrderThenTheExtraJointsAndYells()
         {
             var softBody = NewSoftBody();
+            softBody.Damper = 0.5f;
             softBody.CreateSoftbody();
 
             Assert.Equal(8, softBody.myBodies.Count);
@@ -27,6 +28,7 @@ namespace Game.Tests
                 Assert.Same(from, softBody.mySprings[index].gameObject);
                 Assert.Same(to.GetComponent<Rigidbody>(), softBody.mySprings[index].connectedBody);
                 Assert.Equal(softBody.Spring, softBody.mySprings[index].spring);
+                Assert.Equal(softBody.Damper, softBody.mySprings[index].damper);
             }
             Spring(0, softBody.FrontTopLeft, softBody.FrontBottomLeft);
             Spring(4, softBody.FrontTopLeft, softBody.BackBottomRight);
