@@ -74,7 +74,6 @@ namespace UnityEngine
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
         public T GetComponent<T>() => owner.GetComponent<T>();
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
     }
 
@@ -101,7 +100,6 @@ namespace UnityEngine
         /// <summary>Setting it keeps the world position and rotation.</summary>
         public Transform parent { get => parentTransform; set => SetParent(value); }
         public Transform root => parentTransform is null ? this : parentTransform.root;
-        public int childCount => children.Count;
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {

@@ -240,7 +240,7 @@ namespace UnityEngine
         [SerializeField] private Keyframe[] m_Keys;
         public AnimationCurve() : this(new Keyframe[0]) { }
         public AnimationCurve(params Keyframe[] keys) { m_Keys = keys.OrderBy(k => k.time).ToArray(); }
-        public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set => m_Keys = value.OrderBy(k => k.time).ToArray(); }
+        public Keyframe[] keys => (Keyframe[])m_Keys.Clone();
         public int length => m_Keys.Length;
 
         /// <summary>Hermite between the two keys around the time, with their tangents; clamped outside the keys.</summary>
@@ -266,7 +266,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         private int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
         public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
     }
@@ -275,7 +274,6 @@ namespace UnityEngine
     {
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
-        public Vector3 size => extents * 2f;
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
     }

@@ -18,9 +18,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class Material : Object
@@ -58,18 +57,13 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         [SerializeField] private Vector3[] m_Positions = new Vector3[2];
-        public int positionCount
-        {
-            get => m_Positions.Length;
-            set => System.Array.Resize(ref m_Positions, value);
-        }
         public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
         public Vector3 GetPosition(int index) => m_Positions[index];
     }
 
     public class Camera : Behaviour
     {
-        [field: SerializeField] public float fieldOfView { get; set; } = 60f;
+        private const float FieldOfView = 60f;
 
         /// <summary>The first enabled camera in the scene.</summary>
         public static Camera main => Engine.objects.Where(o => o.InScene && o.activeInHierarchy)
@@ -79,7 +73,7 @@ namespace UnityEngine
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             var local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float scale = Screen.height / 2f / Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2f) / local.z;
+            float scale = Screen.height / 2f / Mathf.Tan(FieldOfView * Mathf.Deg2Rad / 2f) / local.z;
             return new Vector3(Screen.width / 2f + local.x * scale, Screen.height / 2f + local.y * scale, local.z);
         }
     }

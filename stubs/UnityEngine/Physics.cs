@@ -6,8 +6,8 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-    public enum RigidbodyConstraints { None = 0, FreezeRotation = 112, FreezeAll = 126 }
-    public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+    public enum RigidbodyConstraints { None }
+    public enum QueryTriggerInteraction { Ignore }
 
     public class Rigidbody : Component
     {
@@ -88,8 +88,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public float distance;
-        public Vector3 point;
-        public Collider collider;
     }
 
     public struct ContactPoint
@@ -144,7 +142,7 @@ namespace UnityEngine
                     if (gap(mid) > 0f) before = mid; else hit = mid;
                 }
                 if (!found || hit < hitInfo.distance)
-                    hitInfo = new RaycastHit { distance = hit, point = origin + dir * (hit + radius), collider = collider };
+                    hitInfo = new RaycastHit { distance = hit };
                 found = true;
             }
             return found;

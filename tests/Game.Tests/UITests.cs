@@ -79,6 +79,7 @@ namespace Game.Tests
             slider.LowAmountWarningObject = GameScene.Child(go, "Warning");
             slider.LowAmountWarningAmount = 0.3f;
             slider.ShowValueInTextAsPercentage = true;
+            slider.SliderColorGradient.SetKeys(new[] { new GradientColorKey(Color.red, 0f), new GradientColorKey(Color.green, 1f) }, new GradientAlphaKey[0]);
             slider.SetValueWithoutAnimation(1f);
             return slider;
         }
@@ -135,6 +136,7 @@ namespace Game.Tests
             Assert.False(slider.LowAmountWarningObject.activeSelf);
             slider.SliderValueUpdate(0.2f);
             Assert.True(slider.LowAmountWarningObject.activeSelf);
+            Assert.Equal(new Color(0.8f, 0.2f, 0f), slider.BaseSliderSprite.color);
 
             slider.SetVisualState(false);
             Assert.False(slider.BaseSlider.gameObject.activeInHierarchy);
