@@ -66,8 +66,7 @@ namespace UnityEngine
         private const float FieldOfView = 60f;
 
         /// <summary>The first enabled camera in the scene.</summary>
-        public static Camera main => Engine.objects.Where(o => o.InScene && o.activeInHierarchy)
-            .SelectMany(o => o.GetComponents<Camera>()).FirstOrDefault(c => c.enabled);
+        public static Camera main => Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled);
 
         /// <summary>Pixels from the bottom left, z the depth in front; a point behind comes out mirrored with a negative z.</summary>
         public Vector3 WorldToScreenPoint(Vector3 position)

@@ -119,8 +119,7 @@ namespace UnityEngine
             hitInfo = default;
             bool found = false;
             var dir = direction.normalized;
-            var colliders = Engine.objects.Where(o => o.InScene && o.activeInHierarchy && (layerMask & (1 << o.layer)) != 0)
-                .SelectMany(o => o.GetComponents<Collider>()).Where(c => c.enabled);
+            var colliders = Object.FindObjectsOfType<Collider>().Where(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
             foreach (var collider in colliders)
             {
                 Func<float, float> gap = d => collider.Distance(origin + dir * d) - radius;
@@ -164,7 +163,7 @@ namespace UnityEngine
             var start = transform.position;
             var end = start + motion;
             float foot = center.y - height / 2f;
-            var boxes = Engine.objects.Where(o => o.InScene && o.activeInHierarchy).SelectMany(o => o.GetComponents<BoxCollider>()).Where(c => c.enabled);
+            var boxes = Object.FindObjectsOfType<BoxCollider>().Where(c => c.enabled);
             foreach (var box in boxes)
             {
                 Bounds b = box.bounds;
