@@ -109,11 +109,15 @@ public class PhysicsFollower : MonoBehaviour
             if (angle > 180)
                 angle -= 360;
 
-            // At zero angle the axis is meaningless, so angular velocity is left alone.
+            // At zero angle the axis is meaningless, so angular velocity goes toward zero.
             if (angle != 0)
             {
                 Vector3 targetAngularVelocity = (1f / Time.fixedDeltaTime) * angle * axis * Mathf.Deg2Rad * Mathf.Pow(rotationStrength, 90 * Time.fixedDeltaTime);
                 rb.angularVelocity = Vector3.Lerp(rb.angularVelocity, targetAngularVelocity, hardness * Time.fixedDeltaTime);
+            }
+            else
+            {
+                rb.angularVelocity = Vector3.Lerp(rb.angularVelocity, Vector3.zero, hardness * Time.fixedDeltaTime);
             }
 
             yield return new WaitForFixedUpdate();
@@ -181,11 +185,10 @@ public class PhysicsFollower : MonoBehaviour
 
         while (true)
         {
-            // Sliding window of at most maxPositionDeltas samples, with the newest at index 0 once
-            // it is full.
+            // Sliding window of at most maxPositionDeltas samples, with the newest at index 0.
             if (positionDeltas.Count < maxPositionDeltas)
             {
-                positionDeltas.Add(target.position - lastPosition);
+                positionDeltas.Insert(0, target.position - lastPosition);
             }
             else
             {

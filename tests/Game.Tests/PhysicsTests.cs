@@ -29,6 +29,15 @@ namespace Game.Tests
             Assert.True(body.angularVelocity.y < 0f);
             Assert.False(body.useGravity);
             Assert.True(Vector3.Distance(target.position, follower.transform.position) < 0.01f);
+
+            // Once on the target's rotation, the body rests there.
+            Engine.Run(0.5f);
+            for (int i = 0; i < 10; i++)
+            {
+                Engine.Step(Time.fixedDeltaTime);
+                (target.rotation * Quaternion.Inverse(follower.transform.rotation)).ToAngleAxis(out float angle, out _);
+                Assert.True(System.Math.Min(angle, 360f - angle) < 1f, $"off by {angle}");
+            }
         }
 
         [Fact]
@@ -47,6 +56,17 @@ namespace Game.Tests
             follower.LetGo();
             // Samples 0 and 1 per 0.1 s: the average is 0.5.
             Assert.Equal(0.5f, thrown, 3);
+
+            // Samples 0, 0.01, ..., 0.14: the window of 10 holds the last ten, 0.05 to 0.14.
+            follower.Follow(target);
+            Engine.Run(0.05f);
+            for (int i = 1; i < 15; i++)
+            {
+                target.position += new Vector3(0.01f * i, 0, 0);
+                Engine.Run(0.1f);
+            }
+            follower.LetGo();
+            Assert.Equal(0.095f, thrown, 3);
 
             follower.Follow(target);
             for (int i = 0; i < 30; i++)
