@@ -116,6 +116,9 @@ public class AnimatedSlider : MonoBehaviour
                     else
                     {
                         StopAllCoroutines();
+                        // A gain lerp stopped here leaves its particle playing.
+                        if (BaseSliderChangeParticle != null)
+                            BaseSliderChangeParticle.Stop();
                         StartCoroutine(LerpSlidersToNewNegativeValue());
                     }
                 }
@@ -144,6 +147,9 @@ public class AnimatedSlider : MonoBehaviour
                     else
                     {
                         StopAllCoroutines();
+                        // A loss lerp stopped here leaves its particle playing.
+                        if (SecondarySliderChangeParticle != null)
+                            SecondarySliderChangeParticle.Stop();
                         StartCoroutine(LerpSlidersToNewPositiveValue());
                     }
                 }
@@ -279,6 +285,9 @@ public class AnimatedSlider : MonoBehaviour
             SecondarySlider.value = targetValue;
         }
 
+        if (!interruptCalled)
+            SetTextValue(targetValue);
+
         if (BaseSliderSprite != null && LerpTheColorGradientInBaseSlider && !interruptCalled)
         {
             BaseSliderSprite.color = SliderColorGradient.Evaluate(targetValue);
@@ -330,6 +339,9 @@ public class AnimatedSlider : MonoBehaviour
         {
             SecondarySlider.value = targetValue;
         }
+
+        if (!interruptCalled)
+            SetTextValue(targetValue);
 
         if (BaseSliderSprite && LerpTheColorGradientInBaseSlider && !interruptCalled)
         {

@@ -68,6 +68,7 @@ public class PhysicsFollower : MonoBehaviour
         StopFollowRoutine();
         StopThrowRoutine();
         StopAverageRoutine();
+        rb.useGravity = true;
 
         Thrown?.Invoke(averagePositionDeltaMagnitude);
     }

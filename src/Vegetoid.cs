@@ -119,12 +119,13 @@ public class Vegetoid : PooledObject
                 joint.isKinematic = true;
             }
             CurrentState = VegetoidState.Free;
+            YellingSource.loop = false;
             return;
         }
 
         MainCollider.enabled = false;
-        TossMe(PhysicsFollower.GetThrowVector);
         CurrentState = VegetoidState.Thrown;
+        TossMe(PhysicsFollower.GetThrowVector);
         YellingSource.loop = false;
 
     }

@@ -56,6 +56,7 @@ namespace Game.Tests
             follower.LetGo();
             // Samples 0 and 1 per 0.1 s: the average is 0.5.
             Assert.Equal(0.5f, thrown, 3);
+            Assert.True(body.useGravity);
 
             // Samples 0, 0.01, ..., 0.14: the window of 10 holds the last ten, 0.05 to 0.14.
             follower.Follow(target);

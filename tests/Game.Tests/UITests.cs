@@ -107,6 +107,12 @@ namespace Game.Tests
             Assert.InRange(slider.BaseSlider.value, 0.6f, 0.7f);
             Engine.Run(0.6f);
             Assert.Equal(0.8f, slider.BaseSlider.value);
+
+            // With no loss time the bar snaps, and so does the label.
+            slider.TimeToAnimateLossFor = 0f;
+            slider.SliderValueUpdate(0.3f);
+            Engine.Run(slider.FlashTime + 0.1f);
+            Assert.Equal("30 %", slider.TextValueTMPLabel.text);
         }
 
         [Fact]

@@ -47,6 +47,7 @@ namespace Game.Tests
             Assert.True(vegetoid.MainCollider.enabled);
             Assert.True(vegetoid.MainRigidBody.useGravity);
             Assert.False(vegetoid.MainRigidBody.isKinematic);
+            Assert.False(vegetoid.YellingSource.loop);
             Assert.True(vegetoid.gameObject.activeSelf);
         }
 
@@ -64,7 +65,7 @@ namespace Game.Tests
             }
 
             vegetoid.PhysicsFollower.LetGo();
-            Assert.Equal(VegetoidState.Thrown, vegetoid.CurrentState);
+            Assert.Equal(VegetoidState.Free, vegetoid.CurrentState);
             Assert.False(vegetoid.gameObject.activeSelf);
             Assert.True(scene.GameFlow.GetTotalGenocideProgress() > 0f);
             var softBody = Object.FindObjectsOfType<VegetoidSoftBody>().Single(s => s.name == "SoftBody(Clone)");

@@ -162,8 +162,8 @@ namespace Ixvonex.FPSController
 				}
 				else
 				{
-					// Take-off speed is sqrt(-3·h·g); with h = 1 and g = -9.81 that is about 5.42.
-					verticalVelocity.y = Mathf.Sqrt(jumpHeight * -3f * gravity);
+					// Take-off speed is sqrt(-2·h·g); with h = 1 and g = -9.81 that is about 4.43.
+					verticalVelocity.y = Mathf.Sqrt(jumpHeight * -2f * gravity);
 				}
 				// The landing event fires only after an airborne spell, and the inAir flag is
 				// cleared only when an onLanding event exists.
